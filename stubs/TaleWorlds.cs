@@ -1,5 +1,5 @@
-// Stand-in for the game's assemblies (TaleWorlds.*): only the members that this module, its example
-// and its tests call. The game itself can't be had here.
+// Stand-in for the game's assemblies (TaleWorlds.*), which can't be had here: only the members that
+// the module, its example and its tests call.
 using System;
 using System.Collections.Generic;
 using TaleWorlds.Core;
