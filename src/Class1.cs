@@ -36,6 +36,7 @@ namespace AutoSlaughter
             CampaignEvents.DailyTickEvent.AddNonSerializedListener(this, () =>
             {
                 //0: get current player inventory
+                if (Hero.MainHero.PartyBelongedTo == null) return;
                 ItemRoster i = Hero.MainHero.PartyBelongedTo.ItemRoster;
 
                 //1: read config EVERY DAY

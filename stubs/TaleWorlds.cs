@@ -118,6 +118,6 @@ namespace TaleWorlds.CampaignSystem
     public class Hero
     {
         public static Hero MainHero;
-        public readonly MobileParty PartyBelongedTo = new MobileParty();
+        public MobileParty PartyBelongedTo = new MobileParty();
     }
 }

@@ -70,6 +70,8 @@ public class Tests : IDisposable
         ItemRoster r = Party(DefaultItems.Meat, Sheep, Cow, Horse);
         Day();
         Assert.Equal(new[] { 0, 0, 5, 5 + 10 + 20 }, new[] { Sheep, Cow, Horse, DefaultItems.Meat }.Select(r.GetItemNumber));
+        Hero.MainHero.PartyBelongedTo = null;
+        Day();
     }
 
     [Fact]
