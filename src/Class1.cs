@@ -37,7 +37,7 @@ namespace AutoSlaughter
             {
                 //0: get current player inventory
                 if (Hero.MainHero.PartyBelongedTo == null) return;
-                ItemRoster i = Hero.MainHero.PartyBelongedTo.ItemRoster;
+                ItemRoster roster = Hero.MainHero.PartyBelongedTo.ItemRoster;
 
                 //1: read config EVERY DAY
                 string slaughterAll = ReadConfigValue("AutoSlaughterAllAnimals", "True");
@@ -46,9 +46,9 @@ namespace AutoSlaughter
                 string slaughterOnly = ReadConfigValue("SlaughterOnlyTheseAnimals", "Cow, Sheep, Hog");
 
                 //2: look through player inventory item by item
-                for (int z = 0; z < i.Count; z++)
+                for (int z = 0; z < roster.Count; z++)
                 {
-                    ItemObject o = i.GetItemAtIndex(z);
+                    ItemObject o = roster.GetItemAtIndex(z);
 
                     //3a: is addressed item an animal (horse component)?
                     if (o.HorseComponent != null) {
@@ -59,7 +59,7 @@ namespace AutoSlaughter
                             //3c: Auto slaughter all animals - is the item an animal (itemtypenum.animal)?
                             if (o.ItemType == ItemObject.ItemTypeEnum.Animal)
                             {
-                                slaughterItem(o, i);
+                                slaughterItem(o, roster);
                                 // slaughterItem removes the animal's row through RemoveZeroCounts,
                                 // so the next item shifts down into index z; stepping back makes
                                 // the loop visit it instead of skipping it.
@@ -71,7 +71,7 @@ namespace AutoSlaughter
                             //3c: Auto slaughter only a list of animals - is the addressed animal's name in my list?
                             if (slaughterOnly.ToUpper().Contains(o.Name.ToString().ToUpper()))
                             {
-                                slaughterItem(o, i);
+                                slaughterItem(o, roster);
                                 // Same index step-back as above: the removed row lets the
                                 // following item slide into slot z.
                                 z--;
@@ -89,10 +89,10 @@ namespace AutoSlaughter
         public void slaughterItem(ItemObject obj, ItemRoster r) 
         {
             //5: check to see whether we should show a message to the player
-            string m = ReadConfigValue("ShowTextMessageOnSlaughter", "True");
+            string showMessage = ReadConfigValue("ShowTextMessageOnSlaughter", "True");
             // The placeholders are replaced literally; a custom message without them is shown
             // unchanged.
-            string t = ReadConfigValue("TextMessageToShowOnSlaughter", "{ITEMCOUNT}x{ITEMNAME} slaughtered for {MEATCOUNT}");
+            string message = ReadConfigValue("TextMessageToShowOnSlaughter", "{ITEMCOUNT}x{ITEMNAME} slaughtered for {MEATCOUNT}");
 
             //6: get the amount of meat an 'obj' gives
             int meat = obj.HorseComponent.MeatCount;
@@ -110,10 +110,10 @@ namespace AutoSlaughter
             r.RemoveZeroCounts();
 
             //format chat message
-            t = t.Replace("{ITEMCOUNT}", itemcount.ToString()).Replace("{ITEMNAME}", obj.Name.ToString()).Replace("{MEATCOUNT}", (meat * itemcount).ToString());
+            message = message.Replace("{ITEMCOUNT}", itemcount.ToString()).Replace("{ITEMNAME}", obj.Name.ToString()).Replace("{MEATCOUNT}", (meat * itemcount).ToString());
 
             //8: should the mod show the user that an animal is being slaughtered?
-            if (m.ToString().ToUpper() == "TRUE") InformationManager.DisplayMessage(new InformationMessage(t));
+            if (showMessage.ToString().ToUpper() == "TRUE") InformationManager.DisplayMessage(new InformationMessage(message));
 
         }
 
