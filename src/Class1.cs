@@ -54,7 +54,7 @@ namespace AutoSlaughter
                     if (o.HorseComponent != null) {
 
                         //3b: addressed item is an animal - are we slaughtering all animals or just a list of animals?
-                        if (slaughterAll.ToString().ToUpper() == "TRUE")
+                        if (slaughterAll.ToUpper() == "TRUE")
                         {
                             //3c: Auto slaughter all animals - is the item an animal (itemtypenum.animal)?
                             if (o.ItemType == ItemObject.ItemTypeEnum.Animal)
@@ -113,7 +113,7 @@ namespace AutoSlaughter
             message = message.Replace("{ITEMCOUNT}", itemcount.ToString()).Replace("{ITEMNAME}", obj.Name.ToString()).Replace("{MEATCOUNT}", (meat * itemcount).ToString());
 
             //8: should the mod show the user that an animal is being slaughtered?
-            if (showMessage.ToString().ToUpper() == "TRUE") InformationManager.DisplayMessage(new InformationMessage(message));
+            if (showMessage.ToUpper() == "TRUE") InformationManager.DisplayMessage(new InformationMessage(message));
 
         }
 
