@@ -155,7 +155,7 @@ namespace AutoSlaughter
                 configDLL = ConfigurationManager.OpenExeConfiguration(dllpath);
 
             }
-            catch (System.Exception e) { }
+            catch (System.Exception) { }
 
             //make sure config file exists
             if (configDLL != null)
